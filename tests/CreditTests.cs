@@ -48,9 +48,7 @@ namespace renrato.Tests
 		[Fact]
 		public void RowsAsXmlMatchOneOrTwoFields()
 		{
-			var nsmgr = new XmlNamespaceManager(new NameTable());
-			nsmgr.AddNamespace("rs", "urn:schemas-microsoft-com:rowset");
-			nsmgr.AddNamespace("z", "#RowsetSchema");
+			XmlNamespaceManager nsmgr = ConvertXml.getNamespaceManager_rsz(new NameTable());
 			var dom = new XmlDocument();
 			dom.LoadXml(Site.Get("common/GetNoNameXML.aspx?DataSource=aodjzcreditFlow&field0=custno&field0value=" + cust));
 			Assert.Equal(2, dom.SelectNodes("/xml/rs:data/z:row", nsmgr).Count);
