@@ -53,6 +53,8 @@ namespace renrato.Tests
 			Assert.Contains("pickList('GetNoNameXML.aspx?DataSource=aodjzcreditdetail&field0=custno&field0value=C1')", page);
 			Assert.Contains("未审核出货通知金额", Site.Get(picker + "otnote"));
 			Assert.Contains("未审核出货金额", Site.Get(picker + "otsend"));
+			// opened with no document type: the list still shows, with no label
+			Assert.Contains("pickList(", Site.Get(picker.Substring(0, picker.IndexOf("&fromwhich"))));
 		}
 
 		[Fact]

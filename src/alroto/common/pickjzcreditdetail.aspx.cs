@@ -31,7 +31,7 @@ namespace renrato.alroto.common
             keyField = Request.QueryString["keyfield"];
             othersql = Request.QueryString["othersql"];
             custno = Request.QueryString["custno"];
-            fromwhich =Request.QueryString["fromwhich"]; 
+            fromwhich =Request.QueryString["fromwhich"] ?? ""; 
 
             if (!IsPostBack)
             {
