@@ -28,11 +28,10 @@ namespace renrato.Tests
 			Site.Sql("insert into agpgetchkoi(getchkono,oseqno,oreftype,ogetsum) values(@p0,@p1,'aotsend_sel',50)", cust + "G", seqno);
 		}
 
-		string Check(string items)
-		{
-			return Site.Post("common/pickjzcreditset.aspx", "<xml xmlns:rs=\"urn:schemas-microsoft-com:rowset\" xmlns:z=\"#RowsetSchema\"><rs:data>"
-				+ "<z:row custno=\"" + cust + "\" dodt=\"2026-12-01\">" + items + "</z:row></rs:data></xml>");
-		}
+		string Rows(string items) => "<xml xmlns:rs=\"urn:schemas-microsoft-com:rowset\" xmlns:z=\"#RowsetSchema\"><rs:data>"
+			+ "<z:row custno=\"" + cust + "\" dodt=\"2026-12-01\">" + items + "</z:row></rs:data></xml>";
+
+		string Check(string items) => Site.Post("common/pickjzcreditset.aspx", Rows(items));
 
 		string Item(string prodtype, int psum) => "<z:row partno=\"" + Part + "\" prodtype=\"" + prodtype + "\" psum=\"" + psum + "\"/>";
 
@@ -43,6 +42,13 @@ namespace renrato.Tests
 			Assert.Equal("dis:" + Type, Check(Item(Type, 500) + Item(Type, 301)));
 			Assert.Equal("noset", Check(Item("", 500)));
 			Assert.Equal("no", Site.Post("common/pickjzcreditset.aspx", "<xml/>"));
+
+			var rows = new XmlDocument();
+			rows.LoadXml(Rows(Item(Type, 500)));
+			// with a pool of one connection, the second check finds none free if the first kept its own
+			string onePooled = Site.DBStr + "Max Pool Size=1;Connect Timeout=2;";
+			Assert.Equal("ok", Commonjzcreate.CheckJzcredit(rows, onePooled));
+			Assert.Equal("ok", Commonjzcreate.CheckJzcredit(rows, onePooled));
 		}
 
 		[Fact]

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.SqlClient;
+using System.Globalization;
 using System.Xml;
 using com.midarex.elvavan.DataAccessLayer;
 namespace renrato.Components.common
@@ -162,7 +163,7 @@ namespace renrato.Components.common
                       otsendDom.Clear();
                       break;
               }
-                command.CommandText="select top 1 creditsum,creditsum-usedcredit as loans from aodjzcreditFlow where custno=@jzcreditcustno and jzno=@jzcreditjzno and datediff(day,dodt,'"+dd+"')>=0 order by dodt desc ";
+                command.CommandText="select top 1 creditsum,creditsum-usedcredit as loans from aodjzcreditFlow where custno=@jzcreditcustno and jzno=@jzcreditjzno and datediff(day,dodt,'"+dd.ToString("s")+"')>=0 order by dodt desc ";
                 command.CommandType=CommandType.Text;
                 adapter=new SqlDataAdapter(command);
                 DataSet creditDom=new DataSet();
@@ -178,7 +179,7 @@ namespace renrato.Components.common
                 command.ExecuteNonQuery();
 
                       if(editmodei!=3){ //新增或者保存
-                            command.CommandText="insert into aodjzcreditdetail(billno,billtype,jzno,custno,loans,creditbalance,nodooksum)values(@jzcreditdono,@jzcreditreftype,@jzcreditjzno,@jzcreditcustno,"+creditsum+","+loans+","+nodooksum+")";
+                            command.CommandText="insert into aodjzcreditdetail(billno,billtype,jzno,custno,loans,creditbalance,nodooksum)values(@jzcreditdono,@jzcreditreftype,@jzcreditjzno,@jzcreditcustno,"+creditsum.ToString(CultureInfo.InvariantCulture)+","+loans.ToString(CultureInfo.InvariantCulture)+","+nodooksum.ToString(CultureInfo.InvariantCulture)+")";
                             command.ExecuteNonQuery();
 
                       }
@@ -208,6 +209,7 @@ namespace renrato.Components.common
                 XmlElement nd1 = null;
                 Object dookP = null;
                 SqlDataReader dr = null;
+                SqlCommand command = null;
 
                 string custno="";
                 double psum=0;
@@ -216,7 +218,7 @@ namespace renrato.Components.common
     
                 try
                 {
-                    SqlCommand command = SqlHelper.GetTranCommand1(dbstr);
+                    command = SqlHelper.GetTranCommand1(dbstr);
                     NameTable nt= new NameTable();
                     XmlNamespaceManager nsmgr=ConvertXml.getNamespaceManager_rsz(nt);
 
@@ -246,7 +248,7 @@ namespace renrato.Components.common
                         }
 
                         jznoParam.Value=jzno ?? "";
-                        command.CommandText="select top 1 creditsum-usedcredit as loans from aodjzcreditFlow where custno=@jzcreditcustno and jzno=@jzcreditjzno and datediff(day,dodt,'"+dd+"')>=0 order by dodt desc ";
+                        command.CommandText="select top 1 creditsum-usedcredit as loans from aodjzcreditFlow where custno=@jzcreditcustno and jzno=@jzcreditjzno and datediff(day,dodt,'"+dd.ToString("s")+"')>=0 order by dodt desc ";
                         command.CommandType =CommandType.Text;
                         dookP = null;
                         dr = command.ExecuteReader();
@@ -263,6 +265,14 @@ namespace renrato.Components.common
                 catch
                 {
                     return "no";
+                }
+                finally
+                {
+                    if(command!=null)
+                    {
+                        command.Transaction.Rollback();
+                        command.Connection.Close();
+                    }
                 }
                 
         }
