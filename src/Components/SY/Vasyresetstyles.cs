@@ -33,6 +33,7 @@ namespace renrato.Components.SY
 			xslmgr1.AddNamespace("xsl","http://www.w3.org/TR/WD-xsl");
 
 			string[] fileArr = null;
+			string result="ok:";
 			string fname=filename.Substring(0,filename.Length -5);
 			fileArr =Directory.GetFiles(curpath+"alroto/"+dirname+"/xsl",fname+"*_"+fontstr+".xsl");
 			try
@@ -111,7 +112,7 @@ namespace renrato.Components.SY
 					XmlNodeList cl_NNodes = aspxiDom.SelectNodes("//COL");
 					XmlNodeList hdtdc = aspxDom.SelectNodes("//table[@id='tbhead']/tr/td");
 					XmlNodeList hdtdn = aspxiDom.SelectNodes("//table[@id='tbhead']/tr/td");
-					if(cl_NNodes.Count==0 || hdtdn.Count == 0) Console.Write("failed!Bad format.\r\n");
+					if(cl_NNodes.Count==0 || hdtdn.Count == 0) result="failed!Bad format.";
 					else
 					{
 						xslForEach = (XmlElement)aspxiDom.SelectSingleNode("//xsl:for-each/tr",xslmgr);
@@ -191,7 +192,7 @@ namespace renrato.Components.SY
 						aspxiDom.Save(fi);
 					}
 				}
-				return "ok:";
+				return result;
 			}
 			catch (Exception ex) 
 			{
