@@ -244,7 +244,7 @@ namespace renrato.Components.common
                         for(int j=0;j<nodearrNodes.Count;j++)
                         {
                                 nd1 = (XmlElement)nodearrNodes[j];
-                                psum=psum+Convert.ToDouble(nd1.GetAttribute("psum"));
+                                psum=psum+Convert.ToDouble(nd1.GetAttribute("psum"),CultureInfo.InvariantCulture);
                         }
 
                         jznoParam.Value=jzno ?? "";
