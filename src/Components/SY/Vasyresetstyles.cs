@@ -65,27 +65,26 @@ namespace renrato.Components.SY
 					tdAll1= aspxiDom.SelectNodes("//xsl:for-each/tr/td",xslmgr);
 					XmlNode tdNode=null;
 					XmlNode tdNode1=null;
-					XmlNode xodj=null;
+					XmlNode firstNode=null;
 					//处理checkobox的选中状态
-					foreach (XmlNode trNode in tdAll1)
+					foreach (XmlNode td in tdAll1)
 					{
-						xodj = trNode.FirstChild;
-						if(xodj!=null )
+						firstNode = td.FirstChild;
+						if(firstNode!=null )
 						{					
-							if(xodj.NodeType.ToString() == "Element")
+							if(firstNode.NodeType == XmlNodeType.Element)
 							{
-								XmlElement tmpxml=(XmlElement)xodj;
-								String tmpname=trNode.Attributes["name"].InnerText;
+								XmlElement tmpxml=(XmlElement)firstNode;
+								String tmpname=td.Attributes["name"].InnerText;
 								if(tmpxml.GetAttribute("name")=="s1")
 								{
 									tdNode =aspxDom.SelectSingleNode("//xsl:for-each/tr/td[@name='"+tmpname+"']",xslmgr1);
 									if(tdNode!=null)
 									{
 										tdNode1 = tdNode.FirstChild;
-										if(tdNode1 !=null && tdNode1.NodeType.ToString() == "Element")
+										if(tdNode1 !=null && tdNode1.NodeType == XmlNodeType.Element)
 										{
-											XmlElement doc=(XmlElement)tdNode1;
-											doc.SetAttribute("name","s1");					
+											((XmlElement)tdNode1).SetAttribute("name","s1");					
 										}
 									}
 								}
@@ -96,10 +95,9 @@ namespace renrato.Components.SY
 									if(tdNode!=null)
 									{
 										tdNode1 = tdNode.FirstChild;
-										if(tdNode1 !=null && tdNode1.NodeType.ToString() == "Element")
+										if(tdNode1 !=null && tdNode1.NodeType == XmlNodeType.Element)
 										{
-											XmlElement doc=(XmlElement)tdNode1;
-											doc.SetAttribute("disabled","true");					
+											((XmlElement)tdNode1).SetAttribute("disabled","true");					
 										}
 									}
 								}
@@ -116,8 +114,8 @@ namespace renrato.Components.SY
 					else
 					{
 						xslForEach = (XmlElement)aspxiDom.SelectSingleNode("//xsl:for-each/tr",xslmgr);
-						XmlNode ctable= (XmlElement)aspxiDom.SelectSingleNode("//table[@id='tbsub']",xslmgr);
-						XmlNode htable= (XmlElement)aspxiDom.SelectSingleNode("//table[@id='tbhead']/tr",xslmgr);
+						XmlNode ctable= aspxiDom.SelectSingleNode("//table[@id='tbsub']",xslmgr);
+						XmlNode htable= aspxiDom.SelectSingleNode("//table[@id='tbhead']/tr",xslmgr);
 						for (int i=0;i<tdAll1.Count;i++)
 						{
 							xslForEach1 = (XmlElement)tdAll1[i];
