@@ -207,7 +207,7 @@ namespace renrato.Components.common
                 XmlNodeList nodearrNodes = null;
                 XmlElement nd = null;
                 XmlElement nd1 = null;
-                Object dookP = null;
+                Object loans = null;
                 SqlDataReader dr = null;
                 SqlCommand command = null;
 
@@ -227,7 +227,6 @@ namespace renrato.Components.common
                     custno=nd.GetAttribute("custno");
                     dd=Convert.ToDateTime(nd.GetAttribute("dodt"));
 
-                    nd=(XmlElement)lDom.SelectSingleNode("//xml/rs:data/z:row[@partno!=''and @prodtype!='']",nsmgr);
                     if (nodeAll.Count == 0)
                     {
                         return "noset";   //审核记录至少含一条合同.
@@ -239,7 +238,6 @@ namespace renrato.Components.common
                         nd = (XmlElement)nodeAll[t];
                         jzno=nd.GetAttribute("prodtype");
                         nodearrNodes=lDom.SelectNodes("//xml/rs:data/z:row/z:row[@partno!='' and @prodtype='"+jzno+"']",nsmgr); 
-                        nd1=(XmlElement)lDom.SelectSingleNode("//xml/rs:data/z:row[@partno!='' and @prodtype='"+jzno+"']",nsmgr); 
                         psum=0;
                         for(int j=0;j<nodearrNodes.Count;j++)
                         {
@@ -250,12 +248,12 @@ namespace renrato.Components.common
                         jznoParam.Value=jzno ?? "";
                         command.CommandText="select top 1 creditsum-usedcredit as loans from aodjzcreditFlow where custno=@jzcreditcustno and jzno=@jzcreditjzno and datediff(day,dodt,'"+dd.ToString("s")+"')>=0 order by dodt desc ";
                         command.CommandType =CommandType.Text;
-                        dookP = null;
+                        loans = null;
                         dr = command.ExecuteReader();
-                        if (dr.Read()) dookP = dr[0];
+                        if (dr.Read()) loans = dr[0];
                         if(!dr.IsClosed)  dr.Close();
 
-                        if(Convert.ToDouble(dookP)-psum<0)
+                        if(Convert.ToDouble(loans)-psum<0)
                         {
                             return "dis:"+jzno;
                         }
