@@ -90,7 +90,6 @@ namespace renrato.alroto.common{
         public string Doflow(string HistName, string FldName, string FldValue, string doType,string Userno, string Funcno,string notes,string sortno)
         {
             string strSql = "";
-            string rtnstr = "";
             try
             {
                 if (!IsSqlName(HistName) || !IsSqlName(FldName))

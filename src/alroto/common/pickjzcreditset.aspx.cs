@@ -25,7 +25,7 @@ namespace renrato.alroto.common
             XmlDocument Dom = new XmlDocument();
             Dom.Load(Request.InputStream);
 
-            Response.Write(Commonjzcreate.CheckJzcredit(Dom, ((String)Session["DBStr"])));
+            Response.Write(Commonjzcreate.CheckJzcredit(Dom, (String)Session["DBStr"]));
         }
         #region Web 窗体设计器生成的代码
         override protected void OnInit(EventArgs e)
